@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PlayerPrefsData : MonoBehaviour {
+	
+	public static string highScore = "HighScore";
+}
