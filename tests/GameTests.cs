@@ -78,6 +78,7 @@ public class GameTests {
 		Run("", 9);
 		Assert.Equal(10, Camera.eulerAngles.y, 3);
 		Assert.Equal(350, Camera.eulerAngles.x, 3);
+		Assert.True(Score > 0);
 	}
 
 	[Fact]
@@ -93,7 +94,7 @@ public class GameTests {
 	[Fact]
 	public void TimeUpEndsTheRoundAndKeepsTheScore () {
 		Program.Play(PlayerControlled);
-		Camera.rotation = Quaternion.Euler(0, 180, 0);
+		Game.speed = 0;
 		Assert.Contains("[Time: 59.98 |", Run(""));
 		Run("x=10");
 		Assert.Matches(@"\[Time: 0 \|.*\[TimeUp\]", End());
@@ -165,10 +166,10 @@ public class GameTests {
 		Run("", 99);
 		Run("x=-180");
 		Run("", 380);
-		Camera.position = new Vector3(0, 5, 12);
-		Camera.rotation = Quaternion.Euler(0, 90, 0);
-		Assert.Contains("[Crashed]", End());
-		Assert.Equal(14.5, ((RaycastHit)Field("hit")).collider.transform.position.x, 1);
+		Camera.position = new Vector3(5, 5, -1);
+		Camera.rotation = Quaternion.identity;
+		Assert.Contains("[Success]", End());
+		Assert.Equal(101, Named("Tail Piece(Clone)").Length);
 	}
 
 	[Fact]

@@ -76,7 +76,7 @@ public class GameController : MonoBehaviour {
 		startTime = Time.time;	
 		roundStarted = true;
 		roundOver = false;
-		lastMovementTime = gameLength;
+		lastMovementTime = timeRemaining = gameLength;
 		if (speedControl == SpeedControl.PickupsAccelerate) StartCoroutine(Accelerate(startingSpeed));
 		Debug.Log("Begin!");
 	}
@@ -151,7 +151,7 @@ public class GameController : MonoBehaviour {
 				firstTailChunk = prevTailChunk;
 				Debug.Log("made ftc: "+firstTailChunk);
 			}
-			if (DestroyTail) {
+			else if (DestroyTail) {
 				object destroy = null;
 				trailQueue.Enqueue(prevTailChunk, out destroy);
 				if (destroy != null) Destroy (((Transform)destroy).gameObject);
@@ -210,7 +210,7 @@ public class GameController : MonoBehaviour {
 		flashPlane.gameObject.active = false;
 		Debug.Log(conclusion);
 		Debug.Log ("ftc: "+firstTailChunk);
-		prevTailChunk.renderer.material = lastTailMat;
+		if (prevTailChunk) prevTailChunk.renderer.material = lastTailMat;
 		switch (conclusion) {
 			case Conclusion.Success: score *= scoreSuccessMult; break;
 			case Conclusion.Crashed: score *= scoreCrashedMult; break;
