@@ -144,7 +144,7 @@ public class GameController : MonoBehaviour {
 	private void CreateTail () {
 		if (distanceSinceLastChunk > distToNextTrailChunk) {
 			prevTailChunk = (Instantiate(tailPiecePrefab, transform.position, transform.rotation) as GameObject).transform;
-			prevTailChunk.transform.parent = tailContainer;
+			prevTailChunk.parent = tailContainer;
 			distanceSinceLastChunk = 0;
 			if (nTailChunks++ == 0) {
 				prevTailChunk.renderer.material = firstTailMat;

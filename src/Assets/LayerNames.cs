@@ -6,11 +6,11 @@ public class LayerNames : MonoBehaviour {
 	public const string PICKUP_LAYER = "Pickup";
 	
 	public static LayerMask HURT_LAYER_MASK {
-		get { return (LayerMask)(1 << LayerMask.NameToLayer(HURT_LAYER)); }
+		get { return 1 << LayerMask.NameToLayer(HURT_LAYER); }
 	}
 	
 	public static LayerMask PICKUP_LAYER_MASK {
-		get { return (LayerMask)(1 << LayerMask.NameToLayer(PICKUP_LAYER)); }
+		get { return 1 << LayerMask.NameToLayer(PICKUP_LAYER); }
 	}
 
 }
